@@ -17,8 +17,10 @@ namespace STN7
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			// The form constructor opens both the database and the controller link before the
-			// window is shown.
-			Application.Run(new Form1());
+			// window is shown; a failed link has closed the form, and then it is not run.
+			Form1 form = new Form1();
+			if (!form.IsDisposed)
+				Application.Run(form);
 		}
 	}
 }
