@@ -301,14 +301,14 @@ namespace STN7
 					for (var i = 0; i < li_bytes.Length; i++)
 					{
 						String li_byte = hex.Substring(0, 2);
-						// A "3F" byte neither appends nor advances, so a word starting with 3F
-						// repeats that check and adds nothing.
+						// A "3F" byte ('?' padding) is skipped; either way the loop moves on to
+						// the next byte.
 						if (li_byte != "3F")
 						{
 						asc = asc + Convert.ToChar(Convert.ToUInt32(li_byte, 16)).ToString();
+						}
 						int myLength = hex.Length;
 						hex = hex.Substring(2,myLength - 2);
-						}
 					}
 					return asc;
 				}
