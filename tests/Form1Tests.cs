@@ -2,10 +2,12 @@
 // and a station file of the ACTMULTILib stand-in in a folder of each test's own.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using MySql.Data.MySqlClient;
 using STN7;
 using Xunit;
@@ -79,7 +81,22 @@ public class Form1Tests : IDisposable
 			"D222=7", "D10104=1234", "D10106=901", "D10108=5678", "D10110=1314", "D10112=171", "D10114=1516",
 			"D226=11", "D12200=12", "D228=18", "D12250=19" });
 		Form1 form = new Form1();
+		// An insert that fails (here on a missing table) fails the part and leaves the next one
+		// free to log; a comma culture still stores the decimals.
+		CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+		Execute("RENAME TABLE LA11325 TO LA11325_away");
+		try
+		{
+			Tick(form, "timer1_Tick");
+		}
+		finally
+		{
+			Execute("RENAME TABLE LA11325_away TO LA11325");
+		}
+		Assert.Equal("2", Word("D2005"));
 		Tick(form, "timer1_Tick");
+		Thread.CurrentThread.CurrentCulture = culture;
 		object[] row = Row("ABCDF" + id);
 		Assert.NotNull(row);
 		Assert.Equal("7 12.34 56.78 90.10 11 12 13.14 15.16 17.10 18 19", string.Join(" ", row.Skip(1).Take(11)));
@@ -158,8 +175,28 @@ public class Form1Tests : IDisposable
 		return (MySqlConnection)type.GetField("con", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(utils);
 	}
 
+	private void Execute(string sql)
+	{
+		using (MySqlCommand cmd = new MySqlCommand(sql, con))
+		{
+			cmd.ExecuteNonQuery();
+		}
+	}
+
+	// A message box that the handler shows is closed, as a user would.
 	private static void Tick(Form1 form, string handler)
 	{
-		typeof(Form1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+		using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 })
+		{
+			closer.Tick += delegate
+			{
+				foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => !(f is Form1)).ToList())
+				{
+					open.Close();
+				}
+			};
+			closer.Start();
+			typeof(Form1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ACTMULTILib;
 using System.Windows.Forms;
 using MySql.Data.MySqlClient;
@@ -200,12 +201,12 @@ namespace STN7
 
             //*** Command to fetch the data
             rtn = objacteasyif.ReadDeviceBlock(St1_RecipeData, cnt, out StartRecipeData[0]);
-            rtn = objacteasyif.ReadDeviceBlock(St1_RecipeGrpData, cnt, out RecipeFirtGroupData[0]);
-            rtn = objacteasyif.ReadDeviceRandom(St1_Recipe, devsize1, out TempRecipeData[0]);  
-            rtn = objacteasyif.ReadDeviceRandom(St1_ActiualSp, devsize1, out TempOnActual[0]);
-            rtn = objacteasyif.ReadDeviceRandom(St1_TempdMatOne, devsize1, out TempRecipeGrpData[0]);
-            rtn = objacteasyif.ReadDeviceRandom(St1_TempdMattTwo, devsize1, out TempTesting[0]);
-            rtn = objacteasyif.ReadDeviceRandom(St1_TempdNotUsed, devsize1, out AlarmRecipeGrpData[0]);  
+            rtn |= objacteasyif.ReadDeviceBlock(St1_RecipeGrpData, cnt, out RecipeFirtGroupData[0]);
+            rtn |= objacteasyif.ReadDeviceRandom(St1_Recipe, devsize1, out TempRecipeData[0]);  
+            rtn |= objacteasyif.ReadDeviceRandom(St1_ActiualSp, devsize1, out TempOnActual[0]);
+            rtn |= objacteasyif.ReadDeviceRandom(St1_TempdMatOne, devsize1, out TempRecipeGrpData[0]);
+            rtn |= objacteasyif.ReadDeviceRandom(St1_TempdMattTwo, devsize1, out TempTesting[0]);
+            rtn |= objacteasyif.ReadDeviceRandom(St1_TempdNotUsed, devsize1, out AlarmRecipeGrpData[0]);  
 
 			// The part identifier is seven words, each packed as two characters with the byte
 			// order reversed by the swap below.
@@ -234,21 +235,21 @@ namespace STN7
 			str11 = converttostring(Int_TempdodNotUsed);
 			str22 = str22 + SwapCharacters(str11, 0, 1);
             
-            // A zero return here means the last read succeeded; on any other code, nothing is
-            // inserted and the part fails.
+            // The read codes are combined, so zero here means every read succeeded; on any
+            // other code, nothing is inserted and the part fails.
             if (rtn == 0 )
 			{
 				int rt;
 
-                    // Only the identifier is escaped; the other columns are numbers formatted in
-                    // the current culture, then scaled, e.g. a raw 1234 becomes 12.34.
+                    // Only the identifier is escaped; the other columns are numbers, scaled and
+                    // written with a point in any culture, e.g. a raw 1234 becomes 12.34.
                     String sqlquery = "Insert into `LA11325` values('" + MySqlHelper.EscapeString(str22) + "' ,'" + TempRecipeData[0] + "' , " +
 
-                           "'" + Convert.ToDecimal( StartRecipeData[0])/100 + "' , '" + Convert.ToDecimal(StartRecipeData[4])/100 + "' , " +
-                           "'" + Convert.ToDecimal( StartRecipeData[2])/10 + "' , '" + TempTesting[0] + "' ,'" + TempOnActual[0] + "'," +
+                           "'" + (Convert.ToDecimal( StartRecipeData[0])/100).ToString(CultureInfo.InvariantCulture) + "' , '" + (Convert.ToDecimal(StartRecipeData[4])/100).ToString(CultureInfo.InvariantCulture) + "' , " +
+                           "'" + (Convert.ToDecimal( StartRecipeData[2])/10).ToString(CultureInfo.InvariantCulture) + "' , '" + TempTesting[0] + "' ,'" + TempOnActual[0] + "'," +
 
-                           "'" + Convert.ToDecimal(StartRecipeData[6]) / 100 + "','" + Convert.ToDecimal(StartRecipeData[10]) / 100 + "'," +
-                           "'" + Convert.ToDecimal(StartRecipeData[8]) / 10 + "'  ,'" + AlarmRecipeGrpData[0] + "' , '" + TempRecipeGrpData[0] + "' ,NOW() )";
+                           "'" + (Convert.ToDecimal(StartRecipeData[6]) / 100).ToString(CultureInfo.InvariantCulture) + "','" + (Convert.ToDecimal(StartRecipeData[10]) / 100).ToString(CultureInfo.InvariantCulture) + "'," +
+                           "'" + (Convert.ToDecimal(StartRecipeData[8]) / 10).ToString(CultureInfo.InvariantCulture) + "'  ,'" + AlarmRecipeGrpData[0] + "' , '" + TempRecipeGrpData[0] + "' ,NOW() )";
 
                     rt = objmysql.ExecuteQuery(sqlquery);
 				// ExecuteQuery returns the affected row count, so only one inserted row counts as

@@ -79,6 +79,7 @@ namespace STN7
 		#region ***ExecuteQuery()***
 		public int ExecuteQuery(string mSPName)
 		{
+			MySqlTransaction objTrans = null;
 			try
 			{
 				MySqlCommand cmd = new MySqlCommand();
@@ -90,7 +91,7 @@ namespace STN7
 					Connection();
 				}
 
-				MySqlTransaction objTrans = con.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
+				objTrans = con.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
 				cmd.Transaction=objTrans;
 				cmd.Connection=con;
   
@@ -114,8 +115,12 @@ namespace STN7
 		
 			catch (Exception ex)
 			{
-				// Errors are shown in a message box and return -1, so the caller treats the part
-				// as failed.
+				// Errors roll back an open transaction, are shown in a message box and return -1,
+				// so the caller treats the part as failed.
+				if (objTrans != null)
+				{
+					objTrans.Dispose();
+				}
 				MessageBox.Show(ex.ToString());
 				return -1;
 			}
