@@ -177,10 +177,10 @@ namespace STN7
 		{
 			int cnt=100;
 			
-			int Int_RecipeNumber,Int_MoldingArea,Int_ClampingForce,Int_Injectionspeed,Int_TempodMatOne,Int_TempodMattTwo,Int_TempdodNotUsed;
+			int Int_PartIdWord1,Int_PartIdWord2,Int_PartIdWord3,Int_PartIdWord4,Int_PartIdWord5,Int_PartIdWord6,Int_PartIdWord7;
 
 			int[] StartRecipeData = new int[200];
-			int[] RecipeFirtGroupData = new int[200];
+			int[] PartIdData = new int[200];
 			int[] TempRecipeData = new int[200];
 			int[] TempOnActual = new int[200];
             int[] TempRecipeGrpData = new int[200];
@@ -188,7 +188,7 @@ namespace STN7
             int[] AlarmRecipeGrpData = new int[200];
 
 			String St1_RecipeData = "D10104";
-			String St1_RecipeGrpData = "D2501";
+			String St1_PartIdData = "D2501";
 
             String St1_Recipe = "D222";
 			String St1_ActiualSp = "D12200";
@@ -201,7 +201,7 @@ namespace STN7
 
             //*** Command to fetch the data
             rtn = objacteasyif.ReadDeviceBlock(St1_RecipeData, cnt, out StartRecipeData[0]);
-            rtn |= objacteasyif.ReadDeviceBlock(St1_RecipeGrpData, cnt, out RecipeFirtGroupData[0]);
+            rtn |= objacteasyif.ReadDeviceBlock(St1_PartIdData, cnt, out PartIdData[0]);
             rtn |= objacteasyif.ReadDeviceRandom(St1_Recipe, devsize1, out TempRecipeData[0]);  
             rtn |= objacteasyif.ReadDeviceRandom(St1_ActiualSp, devsize1, out TempOnActual[0]);
             rtn |= objacteasyif.ReadDeviceRandom(St1_TempdMatOne, devsize1, out TempRecipeGrpData[0]);
@@ -210,30 +210,30 @@ namespace STN7
 
 			// The part identifier is seven words, each packed as two characters with the byte
 			// order reversed by the swap below.
-			Int_RecipeNumber = RecipeFirtGroupData[0];
-			Int_MoldingArea = RecipeFirtGroupData[1];
-			Int_ClampingForce = RecipeFirtGroupData[2];
-            Int_Injectionspeed = RecipeFirtGroupData[3];
-			Int_TempodMatOne = RecipeFirtGroupData[4];
-			Int_TempodMattTwo = RecipeFirtGroupData[5];
-			Int_TempdodNotUsed = RecipeFirtGroupData[6];
+			Int_PartIdWord1 = PartIdData[0];
+			Int_PartIdWord2 = PartIdData[1];
+			Int_PartIdWord3 = PartIdData[2];
+            Int_PartIdWord4 = PartIdData[3];
+			Int_PartIdWord5 = PartIdData[4];
+			Int_PartIdWord6 = PartIdData[5];
+			Int_PartIdWord7 = PartIdData[6];
 
-			String str11 ="";
-			String str22 = "";
-			str11 = converttostring(Int_RecipeNumber);
-			str22 = str22 + SwapCharacters(str11, 0, 1);
-			str11 = converttostring(Int_MoldingArea);
-			str22 = str22 + SwapCharacters(str11, 0, 1);
-			str11 = converttostring(Int_ClampingForce);
-			str22 = str22 + SwapCharacters(str11, 0, 1);
-			str11 = converttostring(Int_Injectionspeed);
-			str22 = str22 + SwapCharacters(str11, 0, 1);
-			str11 = converttostring(Int_TempodMatOne);
-			str22 = str22 + SwapCharacters(str11, 0, 1);
-			str11 = converttostring(Int_TempodMattTwo);
-			str22 = str22 + SwapCharacters(str11, 0, 1);
-			str11 = converttostring(Int_TempdodNotUsed);
-			str22 = str22 + SwapCharacters(str11, 0, 1);
+			String strWord ="";
+			String strPartId = "";
+			strWord = converttostring(Int_PartIdWord1);
+			strPartId = strPartId + SwapCharacters(strWord, 0, 1);
+			strWord = converttostring(Int_PartIdWord2);
+			strPartId = strPartId + SwapCharacters(strWord, 0, 1);
+			strWord = converttostring(Int_PartIdWord3);
+			strPartId = strPartId + SwapCharacters(strWord, 0, 1);
+			strWord = converttostring(Int_PartIdWord4);
+			strPartId = strPartId + SwapCharacters(strWord, 0, 1);
+			strWord = converttostring(Int_PartIdWord5);
+			strPartId = strPartId + SwapCharacters(strWord, 0, 1);
+			strWord = converttostring(Int_PartIdWord6);
+			strPartId = strPartId + SwapCharacters(strWord, 0, 1);
+			strWord = converttostring(Int_PartIdWord7);
+			strPartId = strPartId + SwapCharacters(strWord, 0, 1);
             
             // The read codes are combined, so zero here means every read succeeded; on any
             // other code, nothing is inserted and the part fails.
@@ -243,7 +243,7 @@ namespace STN7
 
                     // Only the identifier is escaped; the other columns are numbers, scaled and
                     // written with a point in any culture, e.g. a raw 1234 becomes 12.34.
-                    String sqlquery = "Insert into `LA11325` values('" + MySqlHelper.EscapeString(str22) + "' ,'" + TempRecipeData[0] + "' , " +
+                    String sqlquery = "Insert into `LA11325` values('" + MySqlHelper.EscapeString(strPartId) + "' ,'" + TempRecipeData[0] + "' , " +
 
                            "'" + (Convert.ToDecimal( StartRecipeData[0])/100).ToString(CultureInfo.InvariantCulture) + "' , '" + (Convert.ToDecimal(StartRecipeData[4])/100).ToString(CultureInfo.InvariantCulture) + "' , " +
                            "'" + (Convert.ToDecimal( StartRecipeData[2])/10).ToString(CultureInfo.InvariantCulture) + "' , '" + TempTesting[0] + "' ,'" + TempOnActual[0] + "'," +
