@@ -1,7 +1,5 @@
 namespace STN7
 {
-    using System;
-
     partial class Form1
     {
         private System.Windows.Forms.Label label1;
@@ -11,7 +9,7 @@ namespace STN7
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (!ReferenceEquals(components, null)))
+            if (disposing && (components != null))
             {
                 components.Dispose();
             }

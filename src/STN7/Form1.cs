@@ -308,8 +308,7 @@ namespace STN7
 						{
 						asc = asc + Convert.ToChar(Convert.ToUInt32(li_byte, 16)).ToString();
 						}
-						int myLength = hex.Length;
-						hex = hex.Substring(2,myLength - 2);
+						hex = hex.Substring(2);
 					}
 					return asc;
 				}
